@@ -9,7 +9,7 @@ public class InteractionObject
     [SerializeField]
     public string ObjectName = "";
     [SerializeField]
-    public Interactions.EInteractableType ObjectType = Interactions.EInteractableType.NoType;
+    public Interactions.EInteractableType ObjectType = Interactions.EInteractableType.None;
     [SerializeField]
     public string Location = "";
 }
@@ -96,7 +96,7 @@ public class TaskListObject : MonoBehaviour
             
             
             //Task type check
-            if (taskData.ObjectType == Interactions.EInteractableType.NoType ||
+            if (taskData.ObjectType == Interactions.EInteractableType.None ||
                 (taskData.ObjectType & intObject.ObjectType) == taskData.ObjectType)
                 correctType = true;
 
@@ -158,7 +158,7 @@ public class TaskListItem
     public string Text="";
     public Interactions.EInteractionType Interaction = Interactions.EInteractionType.NoInteraction;
     public string ObjectName = "";
-    public Interactions.EInteractableType ObjectType = Interactions.EInteractableType.NoType;
+    public Interactions.EInteractableType ObjectType = Interactions.EInteractableType.None;
     public string Location = "";
 
     [System.NonSerialized]
