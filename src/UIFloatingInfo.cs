@@ -88,11 +88,6 @@ public class UIFloatingInfo : MonoBehaviour
         // None has no display object, so its timer only counts down.
         for (InfoState state = 0; state < InfoState.InfoState_Count; state++)
         {
-            if (m_infoStateTimers[(int)state] > 0)
-            {
-                m_infoStateTimers[(int)state]--;
-            }
-
             switch (state)
             {
                 case InfoState.Bar:
@@ -104,6 +99,12 @@ public class UIFloatingInfo : MonoBehaviour
                 case InfoState.PickupThrow:
                     m_pickupThrowObject.SetActive(m_infoStateTimers[(int)state] > 0);
                     break;
+            }
+
+            // Counted down after it is shown, so a request shows for the two frames that follow.
+            if (m_infoStateTimers[(int)state] > 0)
+            {
+                m_infoStateTimers[(int)state]--;
             }
         }
     }
