@@ -42,9 +42,14 @@ namespace UnityEngine
 
     public class Collision
     {
-        internal Collision(Collider collider) { this.collider = collider; }
+        internal Collision(Collider collider, Vector3 relativeVelocity)
+        {
+            this.collider = collider;
+            this.relativeVelocity = relativeVelocity;
+        }
 
         public Collider collider { get; }
+        public Vector3 relativeVelocity { get; }
         public GameObject gameObject => collider.gameObject;
     }
 
@@ -69,6 +74,8 @@ namespace UnityEngine
             var body = collider.GetComponent<Rigidbody>();
             return body != null && !body.isKinematic;
         }
+
+        static Vector3 Velocity(Collider collider) => Moving(collider) ? collider.GetComponent<Rigidbody>().velocity : Vector3.zero;
 
         public static Collider[] OverlapSphere(Vector3 position, float radius)
             => Colliders().Where(c => (c.transform.position - position).magnitude <= radius + c.Radius).ToArray();
@@ -138,8 +145,9 @@ namespace UnityEngine
 
             foreach (var (a, b) in begun)
             {
-                Scene.SendAll(a.gameObject, "OnCollisionEnter", new Collision(b));
-                Scene.SendAll(b.gameObject, "OnCollisionEnter", new Collision(a));
+                Vector3 relative = Velocity(a) - Velocity(b);
+                Scene.SendAll(a.gameObject, "OnCollisionEnter", new Collision(b, relative));
+                Scene.SendAll(b.gameObject, "OnCollisionEnter", new Collision(a, -relative));
             }
         }
 

@@ -168,7 +168,7 @@ public class InteractionTests : LevelTest
     [Fact]
     public void AThrownVaseBreaksIntoDebrisAndAThrownBallBreaksAndReports()
     {
-        GameObject ballPrefab = null, debrisPrefab = null;
+        GameObject ballPrefab = null, debrisPrefab = null, bag = null;
         BuildLevel(() =>
         {
             var vase = Body("Vase", 0f, 1.2f);
@@ -180,6 +180,10 @@ public class InteractionTests : LevelTest
             Fixture("Wall", 0f, 3f);
             Fixture("Wall", 4f, 3f);
             ballPrefab = BallPrefab();
+            var resting = Body("Vase", -4f, 1f);
+            resting.AddComponent<BreakableOnThrow>();
+            Host.Add<BreakableHandlerDebris>(resting, ("m_DebrisPrefabs", new[] { debrisPrefab }));
+            bag = Body("Bag", -4f, -1f);
         });
         Press("InteractP1");
         Press("ThrowP1", 2f);
@@ -195,5 +199,11 @@ public class InteractionTests : LevelTest
         Assert.Equal(EInteractionType.BreakDebrisBall, Reported.Last());
         Assert.False(debris.IsAttachedToBall);
         Assert.True(debris.GetComponent<Rigidbody>().velocity.magnitude > 0f);
+
+        // A resting vase breaks when a fast body strikes it.
+        int before = Object.FindObjectsOfType<Debris>().Length;
+        bag.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 8f);
+        Host.Run(0.3f);
+        Assert.Equal(before + 5, Object.FindObjectsOfType<Debris>().Length);
     }
 }

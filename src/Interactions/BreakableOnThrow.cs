@@ -12,8 +12,9 @@ namespace Interactions
 
         private void OnCollisionEnter(Collision a_Other)
         {
-            // Checks this body's speed, not the relative collision speed.
-            if (GetComponent<Rigidbody>().velocity.magnitude > m_BreakImpactSpeed)
+            // Checks the relative collision speed; this body's velocity is already the one after
+            // the contact.
+            if (a_Other.relativeVelocity.magnitude > m_BreakImpactSpeed)
             {
                 Interactable interactableComponent = GetComponent<Interactable>();
                 if (interactableComponent != null)
