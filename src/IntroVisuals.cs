@@ -131,8 +131,8 @@ public class IntroVisuals : MonoBehaviour
         isWriting = true;
         sectionStarted = Time.time;
         BreakText(activeSection);
-        // Letters per second times letter count, which is not the reading time in seconds.
-        totalSeconds = lettersPerSecond * subString.Count;
+        // Letter count over letters per second: the reading time in seconds.
+        totalSeconds = subString.Count / lettersPerSecond;
         motherVisuals.sprite = sections[activeSection].motherImage;
     }
 

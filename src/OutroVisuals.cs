@@ -143,8 +143,8 @@ public class OutroVisuals : MonoBehaviour
         isWriting = true;
         sectionStarted = Time.time;
         BreakText(activeSection);
-        // This value is letters per second times letter count, not a duration in seconds.
-        totalSeconds = lettersPerSecond * subString.Count;
+        // Letter count over letters per second: the reading time in seconds.
+        totalSeconds = subString.Count / lettersPerSecond;
         motherVisuals.sprite = sections[activeSection].motherImage;
     }
 

@@ -61,7 +61,7 @@ public class InputButton
         JustPressed,
         JustReleased
     }
-    ButtonState m_state;
+    ButtonState m_state = ButtonState.Released;
     string m_buttonName;
     float m_timeInState;
     float m_timeInLastState = 0.0f;

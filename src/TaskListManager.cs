@@ -1,6 +1,8 @@
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using UnityEngine;
 
 public class TaskListManager : MonoBehaviour
@@ -26,8 +28,8 @@ public class TaskListManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Starting tasks are loaded from disk and appended to any already set in the inspector
-        // before the random pick.
+        // Starting tasks are loaded from disk, replacing any set in the inspector, before the
+        // random pick.
         LoadAllStartingTasks();
         AddRandomTasks(startingTaskAmount);
     }
@@ -173,9 +175,11 @@ public class TaskListManager : MonoBehaviour
         {
             dataAsJson = JsonUtility.ToJson(allInteractions[i]);
             System.IO.File.WriteAllText(folderPath + "Interaction" + i + ".json", dataAsJson);
-            // AssetDatabase lives in UnityEditor, so these save methods only build and run inside
-            // the editor.
+            // AssetDatabase lives in UnityEditor, so the refresh only builds and runs inside the
+            // editor.
+#if UNITY_EDITOR
             AssetDatabase.Refresh();
+#endif
         }
 
     }
@@ -214,7 +218,9 @@ public class TaskListManager : MonoBehaviour
         {
             dataAsJson = JsonUtility.ToJson(completedTasks[i]);
             System.IO.File.WriteAllText(folderPath + "Task" + i + ".json", dataAsJson);
+#if UNITY_EDITOR
             AssetDatabase.Refresh();
+#endif
         }
 
     }
@@ -253,7 +259,9 @@ public class TaskListManager : MonoBehaviour
         {
             dataAsJson = JsonUtility.ToJson(startingTasks[i]);
             System.IO.File.WriteAllText(folderPath + "StartingTask" + i + ".json", dataAsJson);
+#if UNITY_EDITOR
             AssetDatabase.Refresh();
+#endif
         }
 
     }
@@ -266,8 +274,8 @@ public class TaskListManager : MonoBehaviour
         System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(folderPath);
         string dataAsJson = "";
 
-        // Unlike the other loaders this one does not clear the list, so repeated loads add
-        // duplicates.
+        startingTasks.Clear();
+
         foreach (System.IO.FileInfo file in di.GetFiles())
             if (!file.FullName.Contains(".meta"))
         {

@@ -1,6 +1,6 @@
 // Stand-in for the rest of the Unity API the scripts call (Time, Input, Debug, Application,
 // JsonUtility, LayerMask, Animator, AudioSource, Camera, sprites, attributes, UI Text and Image,
-// SceneManager, AssetDatabase) and for the Odin Inspector attributes: a plain replacement written
+// SceneManager) and for the Odin Inspector attributes: a plain replacement written
 // from the scripts' own calls, not their code. Nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
@@ -168,14 +168,6 @@ namespace UnityEngine.SceneManagement
 
         // Takes effect at the end of the frame.
         public static void LoadScene(string sceneName) => s_Pending = sceneName;
-    }
-}
-
-namespace UnityEditor
-{
-    public static class AssetDatabase
-    {
-        public static void Refresh() { }
     }
 }
 

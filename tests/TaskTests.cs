@@ -137,7 +137,7 @@ public class TaskTests : SceneTest, IDisposable
         Host.SetInput("S", 0);
         Host.SetInput("L", 1);
         Host.Frame(Host.FrameLength);
-        Assert.Equal(10, m_Tasks.startingTasks.Count);
+        Assert.Equal(5, m_Tasks.startingTasks.Count);
         typeof(TaskListManager).GetMethod("ClearInspectorStartingTasks", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(m_Tasks, null);
         Assert.Empty(m_Tasks.startingTasks);
 

@@ -96,7 +96,7 @@ namespace Interactions
 
         public void AttachDebris(Debris a_DebrisComponent)
         {
-            Vector3 deltaPos = a_DebrisComponent.transform.position - transform.position;
+            Vector3 deltaPos = transform.InverseTransformPoint(a_DebrisComponent.transform.position);
 
             float distance = deltaPos.magnitude;
             // Debris farther than the radius is pulled onto the sphere surface; radius 1 at

@@ -16,7 +16,7 @@ namespace Interactions
         /// Frames of mopping left; each use sets it to 2, so mopping stops one frame after input
         /// stops.
         /// </summary>
-        private int m_CurrentMoppingTimer = 2;
+        private int m_CurrentMoppingTimer = 0;
 
         private bool m_IsHoldingLiquidCharge = false;
         private EInteractableType m_HeldLiquidProperties = default(EInteractableType);
