@@ -55,8 +55,8 @@ public class TaskListManager : MonoBehaviour
 
     public void SaveFinalGameState()
     {
-        SafeAllCompletedTasks();
-        SafeAllInteractions();
+        SaveAllCompletedTasks();
+        SaveAllInteractions();
     }
 
     public void AddNewTask(TaskListItem newTask)
@@ -120,16 +120,16 @@ public class TaskListManager : MonoBehaviour
         }
         if (Input.GetKeyDown(KeyCode.I))
         {
-            InteractionObject newThingy = new InteractionObject();
-            newThingy.Interaction = Interactions.EInteractionType.DisposeTrash;
-            newThingy.ObjectType = Interactions.EInteractableType.Garbage;
+            InteractionObject newInteraction = new InteractionObject();
+            newInteraction.Interaction = Interactions.EInteractionType.DisposeTrash;
+            newInteraction.ObjectType = Interactions.EInteractableType.Garbage;
 
-            CatchInteraction(newThingy);
+            CatchInteraction(newInteraction);
         }
 
         if (Input.GetKeyDown(KeyCode.S))
         {
-            SafeAllStartingTasks();
+            SaveAllStartingTasks();
         }
 
         if (Input.GetKeyDown(KeyCode.L))
@@ -159,7 +159,7 @@ public class TaskListManager : MonoBehaviour
         taskManager.CompleteTask(ID);
     }
 
-    private void SafeAllInteractions()
+    private void SaveAllInteractions()
     {
         // Save clears the folder first, so stale files from a longer earlier run do not survive;
         // the folder must already exist.
@@ -204,7 +204,7 @@ public class TaskListManager : MonoBehaviour
 
     }
 
-    private void SafeAllCompletedTasks()
+    private void SaveAllCompletedTasks()
     {
         string folderPath = Application.dataPath + "/Resources/CompletedTasks/";
 
@@ -245,7 +245,7 @@ public class TaskListManager : MonoBehaviour
     }
 
     [Button]
-    private void SafeAllStartingTasks()
+    private void SaveAllStartingTasks()
     {
         string folderPath = Application.dataPath + "/Resources/StartingTask/";
 
