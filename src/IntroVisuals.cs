@@ -43,7 +43,7 @@ public class IntroVisuals : MonoBehaviour
             SetText();
 
         if (isWaiting)
-            WatingFor();
+            WaitingFor();
         if (isCalling)
             CallingAnim();
 
@@ -67,7 +67,7 @@ public class IntroVisuals : MonoBehaviour
         }
     }
 
-    void WatingFor(){
+    void WaitingFor(){
         if(Time.time - sectionStarted > timeBetween){
             isWaiting = false;
             ToNextSection();
@@ -79,15 +79,15 @@ public class IntroVisuals : MonoBehaviour
         string newText = "";
         // Reveals lettersPerSecond letters per second, e.g. 4 s at 3 letters per second shows 12;
         // the hidden remainder is padded with spaces.
-        int newLetterStart = (int)((Time.time - sectionStarted) * lettersPerSecond);
-        newLetterStart = Mathf.Clamp(newLetterStart, 0, subString.Count);
+        int lettersShown = (int)((Time.time - sectionStarted) * lettersPerSecond);
+        lettersShown = Mathf.Clamp(lettersShown, 0, subString.Count);
 
-        for (int i = 0; i < newLetterStart; i++)
+        for (int i = 0; i < lettersShown; i++)
         {
             newText += subString[i];
         }
 
-        for (int i = 0; i < subString.Count - newLetterStart; i++)
+        for (int i = 0; i < subString.Count - lettersShown; i++)
         {
             newText += " ";
         }
@@ -96,7 +96,7 @@ public class IntroVisuals : MonoBehaviour
 
         // When the full text is shown, the timer restarts for the timeBetween pause before the
         // next section.
-        if (newLetterStart == subString.Count)
+        if (lettersShown == subString.Count)
         {
             isWriting = false;
             isWaiting = true;

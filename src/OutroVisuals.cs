@@ -58,7 +58,7 @@ public class OutroVisuals : MonoBehaviour
             SetText();
 
         if (isWaiting)
-            WatingFor();
+            WaitingFor();
 
         if (isFinished)
             FinishIntro();
@@ -78,7 +78,7 @@ public class OutroVisuals : MonoBehaviour
         }
     }
 
-    void WatingFor()
+    void WaitingFor()
     {
         if (Time.time - sectionStarted > timeBetween)
         {
@@ -92,15 +92,15 @@ public class OutroVisuals : MonoBehaviour
         string newText = "";
         // Letters revealed grow with elapsed time, e.g. 2.5 s at 3 letters per second shows 7
         // letters; the rest is padded with spaces so the text length stays constant.
-        int newLetterStart = (int)((Time.time - sectionStarted) * lettersPerSecond);
-        newLetterStart = Mathf.Clamp(newLetterStart, 0, subString.Count);
+        int lettersShown = (int)((Time.time - sectionStarted) * lettersPerSecond);
+        lettersShown = Mathf.Clamp(lettersShown, 0, subString.Count);
 
-        for (int i = 0; i < newLetterStart; i++)
+        for (int i = 0; i < lettersShown; i++)
         {
             newText += subString[i];
         }
 
-        for (int i = 0; i < subString.Count - newLetterStart; i++)
+        for (int i = 0; i < subString.Count - lettersShown; i++)
         {
             newText += " ";
         }
@@ -108,7 +108,7 @@ public class OutroVisuals : MonoBehaviour
         sections[activeSection].textBox.text = newText;
 
         // Once every letter is shown, the section waits timeBetween seconds before moving on.
-        if (newLetterStart == subString.Count)
+        if (lettersShown == subString.Count)
         {
             isWriting = false;
             isWaiting = true;
