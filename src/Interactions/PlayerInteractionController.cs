@@ -60,7 +60,7 @@ namespace Interactions
         /// Remembers what the current interact press already acted on, so holding the button
         /// repeats on that one target only.
         /// </summary>
-        private InteractionBase m_HasInteractedWithObjectDuringInteractPress = null;
+        private InteractionBase m_InteractedWithDuringInteractPress = null;
 
         private void Awake()
         {
@@ -142,22 +142,21 @@ namespace Interactions
                     // A fresh press clears the memory, allowing a new target to be chosen.
                     if (m_Input.InteractButton.JustPressed)
                     {
-                        m_HasInteractedWithObjectDuringInteractPress = null;
+                        m_InteractedWithDuringInteractPress = null;
                     }
 
-                    // True when nothing has been acted on yet this press; the name reads the other
-                    // way round.
-                    bool hasAlreadyInteractedWithTarget = m_HasInteractedWithObjectDuringInteractPress == null;
-                    bool isSingularInteraction = possiblePlayerInteraction == m_HasInteractedWithObjectDuringInteractPress;
+                    // True when nothing has been acted on yet this press.
+                    bool hasNotInteractedYet = m_InteractedWithDuringInteractPress == null;
+                    bool isSameInteraction = possiblePlayerInteraction == m_InteractedWithDuringInteractPress;
                     // Interacts only if this press has not acted yet, or the target is the same
                     // one it already acted on.
-                    if (m_Input.InteractButton.IsDown && (hasAlreadyInteractedWithTarget || isSingularInteraction))
+                    if (m_Input.InteractButton.IsDown && (hasNotInteractedYet || isSameInteraction))
                     {
                         bool hasInteracted = TryInteractWithObject(possiblePlayerInteraction, m_DummyPlayerInteractable);
 
                         if (hasInteracted)
                         {
-                            m_HasInteractedWithObjectDuringInteractPress = possiblePlayerInteraction;
+                            m_InteractedWithDuringInteractPress = possiblePlayerInteraction;
                         }
                     }
                 }
@@ -190,7 +189,7 @@ namespace Interactions
         }
 
         private InteractableEntry[] FindObjectsToInteractWith(Vector3 a_Position, Vector3 a_Direction,
-            float a_InteractionMinRange, float a_InteractionMaxRange, float a_InteractionAngleTreshold)
+            float a_InteractionMinRange, float a_InteractionMaxRange, float a_InteractionAngleThreshold)
         {
             var colliders = Physics.OverlapSphere(a_Position, a_InteractionMaxRange);
             var entries = new List<InteractableEntry>(colliders.Length);
@@ -208,7 +207,7 @@ namespace Interactions
                 float dot = Vector3.Dot(diff * (1f / distance), a_Direction);
                 // Anything closer than the min range qualifies at any angle; beyond it, up to max
                 // range, it must also lie inside the facing cone.
-                if (distance < a_InteractionMinRange || distance < a_InteractionMaxRange && dot > a_InteractionAngleTreshold)
+                if (distance < a_InteractionMinRange || distance < a_InteractionMaxRange && dot > a_InteractionAngleThreshold)
                 {
                     entries.Add(new InteractableEntry(collider.gameObject, distance));
                 }
