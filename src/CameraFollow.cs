@@ -29,15 +29,15 @@ public class CameraFollow : MonoBehaviour
             return;
         }
         
-        float average = 0f;
+        float sum = 0f;
         foreach (var track in m_trackedObjects)
         {
-            average += track.position.x;
+            sum += track.position.x;
         }
 
         // The camera follows the mean x of all tracked objects, clamped to m_xBounds (x is the
         // minimum, y the maximum); y and z stay where they are.
-        float centerPoint = Mathf.Clamp(average / m_trackedObjects.Count, m_xBounds.x, m_xBounds.y);
+        float centerPoint = Mathf.Clamp(sum / m_trackedObjects.Count, m_xBounds.x, m_xBounds.y);
         transform.position = new Vector3(centerPoint, transform.position.y, transform.position.z);
     }
 }

@@ -42,13 +42,13 @@ public class StartScreenScript : MonoBehaviour
     {
         // The countdown only starts when every listed player has joined; any player leaving resets
         // it.
-        bool isSame = true;
+        bool allActive = true;
         foreach (var player in players)
         {
-            if (!player.isActive) isSame = false;
+            if (!player.isActive) allActive = false;
         }
 
-        if (isSame) StartCountDown();
+        if (allActive) StartCountDown();
         else if (isCounting) ResetCountDown();
     }
 
