@@ -134,7 +134,7 @@ public class TaskListObject : MonoBehaviour
     {
         // Amount 0 gives NaN or infinity, clamped for the bar, and the task completes immediately
         // since 0 >= 0.
-        float percentage = Mathf.Clamp((float)taskData.taskProgress / (float)taskData.Amount, 0.0f, 1.0f);
+        float percentage = Mathf.Clamp((float)taskData.taskProgress / taskData.Amount, 0.0f, 1.0f);
         loadBarFiller.fillAmount = percentage;
         progressText.text = taskData.taskProgress + "/" + taskData.Amount;
 

@@ -15,12 +15,10 @@ public class UIBillboard : MonoBehaviour
     void Update()
     {
         Vector3 currentDirection = Vector3.up;
-        // This cross product is never used afterwards.
-        Vector3 currentRight = Vector3.Cross(Vector3.forward, currentDirection);
-        Vector3 forward = m_mainCam.transform.up;
+        Vector3 cameraUp = m_mainCam.transform.up;
 
         // The element faces straight up with its up axis along the camera's up, so it reads
         // upright from the camera.
-        this.transform.rotation = Quaternion.LookRotation(currentDirection, forward);
+        this.transform.rotation = Quaternion.LookRotation(currentDirection, cameraUp);
     }
 }

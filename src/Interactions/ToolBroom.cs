@@ -103,8 +103,7 @@ namespace Interactions
                 // Pushes only below max speed, capping how fast a ball is driven.
                 if (velocity < m_BallPushMaxSpeed)
                 {
-                    float massModifier = 1f;
-                    rigidbody.AddForce(a_InteractionDirection * (m_BallPushAcceleration * massModifier), ForceMode.Acceleration);
+                    rigidbody.AddForce(a_InteractionDirection * m_BallPushAcceleration, ForceMode.Acceleration);
                 }
 
                 hasPerformedBallInteraction = true;
