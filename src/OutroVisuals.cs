@@ -61,7 +61,7 @@ public class OutroVisuals : MonoBehaviour
             WaitingFor();
 
         if (isFinished)
-            FinishIntro();
+            FinishOutro();
     }
 
     void EnteringAnim()
@@ -116,7 +116,7 @@ public class OutroVisuals : MonoBehaviour
         }
     }
 
-    void StartIntro()
+    void StartOutro()
     {
         activeSection = 0;
         LoadSection();
@@ -148,7 +148,7 @@ public class OutroVisuals : MonoBehaviour
         motherVisuals.sprite = sections[activeSection].motherImage;
     }
 
-    void FinishIntro()
+    void FinishOutro()
     {
         if (Input.GetButtonDown("InteractP1"))
         {
